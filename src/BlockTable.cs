@@ -1453,7 +1453,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
                         if (r != nMarkRow)
                         {
                             nArrangeBlockCount++;
-                            Data.Mark(nColumn, r);
+                            Data.Mark(nColumn, nMarkRow);
                             // The target slot is read from the block's current column, which must
                             // equal nColumn, because tiles only fall straight down.
                             block.Moving(_table.GetBlockSlot(block.Slot.column, nMarkRow),mBlockArrangeTime).onFinished += ArrangeBlockFinished;
@@ -1476,9 +1476,9 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
             {
                 Data.UnMark(block.Slot.column, block.Slot.row);
                 ArrangeBlockList.Add(block);
-		        // When the last tile in this pass lands, the column is refilled from row 8, which
-		        // is above the table, so SpawnBlock fills nothing. Any cell still at 0 starts
-		        // another fall pass, and OnFinished fires only after the whole column holds data.
+		        // When the last tile in this pass lands, SpawnBlock refills the spawn row 8 above
+		        // the board. Any cell still at 0 starts another fall pass, and OnFinished fires
+		        // only after the whole column holds data.
 		        if (nArrangeBlockCount <= 0)
                 {
                     _table.SpawnBlock(block.Slot.column, 8);

@@ -22,12 +22,17 @@ public class Play : IDisposable
     public string Output { get { return mOutput.ToString(); } }
     public T Get<T>(string name) where T : class { return Scene.Objects[name].GetComponent<T>(); }
 
-    // Rows are given top first, as DataView prints them.
-    public void SetBoard(params string[] rows)
+    /// <summary>
+    /// Sets rows 1-8 to (column + 2 row) mod 6 + 1: no two neighbours alike, so no line and no
+    /// move, then the cells given as column, row, shape.
+    /// </summary>
+    public void SetBoard(params int[] cells)
     {
-        for (int i = 0; i < rows.Length; i++)
-            for (int c = 1; c <= rows[i].Length; c++)
-                Table.SetData(c, rows.Length - i, rows[i][c - 1] - '0');
+        for (int r = 1; r <= 8; r++)
+            for (int c = 1; c <= 7; c++)
+                Table.SetData(c, r, (c + 2 * r) % 6 + 1);
+        for (int i = 0; i < cells.Length; i += 3)
+            Table.SetData(cells[i], cells[i + 1], cells[i + 2]);
     }
 
     public int[,] Board()
