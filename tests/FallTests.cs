@@ -19,4 +19,17 @@ public class FallTests
             }
         }
     }
+
+    [Fact]
+    public void TileThatFallsIntoLineIsClearedToo()
+    {
+        using (Play play = new Play())
+        {
+            // After row 1's line goes, the 4 above (3, 2) falls beside the 4s at (4, 2) and (5, 2).
+            play.SetBoard(1, 1, 2, 2, 1, 2, 3, 2, 2, 4, 2, 4);
+            play.Scene.Swipe(3, 2, 0, -1);
+            EngineHost.Wait(1);
+            Assert.Equal(60, play.Get<ScoreSystem>("GameInfo").nScore);
+        }
+    }
 }

@@ -3,7 +3,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Loads the example's scene with PlayerPrefs in a new temporary file and catches what it prints.
+/// Loads the example's scene, with PlayerPrefs in the given file or a new temporary one, and
+/// catches what it prints.
 /// </summary>
 public class Play : IDisposable
 {
@@ -11,9 +12,12 @@ public class Play : IDisposable
     readonly StringWriter mOutput = new StringWriter();
     readonly TextWriter mConsole = Console.Out;
 
-    public Play()
+    public readonly string PrefsFile;
+
+    public Play(string prefsFile = null)
     {
-        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
+        PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", PrefsFile);
         Console.SetOut(mOutput);
         Scene = Scene.Load();
     }
