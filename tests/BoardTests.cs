@@ -45,10 +45,7 @@ public class BoardTests
             for (int c = 1; c <= 3; c++)
                 Assert.Equal(0, play.Table.Data.GetData(c, 1));
             EngineHost.Wait(5);
-            int[,] board = play.Board();
-            for (int r = 1; r <= 8; r++)
-                for (int c = 1; c <= 7; c++)
-                    Assert.InRange(board[c, r], 1, 6);
+            play.AssertFull();
         }
     }
 
@@ -155,10 +152,7 @@ public class BoardTests
             Assert.Contains("DestoryBlockInTable", play.Output);
             Assert.Equal(0, play.Table.Data.GetData(4, 4));
             EngineHost.Wait(5);
-            int[,] board = play.Board();
-            for (int r = 1; r <= 8; r++)
-                for (int c = 1; c <= 7; c++)
-                    Assert.InRange(board[c, r], 1, 6);
+            play.AssertFull();
         }
     }
 
@@ -180,10 +174,7 @@ public class BoardTests
                 for (int c = 1; c <= 7; c++)
                     Assert.Equal(0, play.Table.Data.GetData(c, r));
             EngineHost.Wait(5);
-            int[,] board = play.Board();
-            for (int r = 1; r <= 8; r++)
-                for (int c = 1; c <= 7; c++)
-                    Assert.InRange(board[c, r], 1, 6);
+            play.AssertFull();
         }
     }
 

@@ -48,5 +48,13 @@ public class Play : IDisposable
         return board;
     }
 
+    public void AssertFull()
+    {
+        int[,] board = Board();
+        for (int r = 1; r <= 8; r++)
+            for (int c = 1; c <= 7; c++)
+                Xunit.Assert.InRange(board[c, r], 1, 6);
+    }
+
     public void Dispose() { Console.SetOut(mConsole); }
 }
