@@ -32,7 +32,7 @@ public static class Program
 				int direction = words.Length == 4 ? Array.IndexOf(new[] { "left", "right", "down", "up" }, words[3]) : -1;
 				if (direction < 0 || !int.TryParse(words[1], out column) || !int.TryParse(words[2], out row))
 					return false;
-				scene.Swipe(column, row, direction == 0 ? -1 : direction == 1 ? 1 : 0, direction == 2 ? -1 : direction == 3 ? 1 : 0);
+				scene.Swipe(column, row, new[] { -1, 1, 0, 0 }[direction], new[] { 0, 0, -1, 1 }[direction]);
 				return true;
 			case "click":
 				if (words.Length != 2 || Array.IndexOf(new[] { "Explode", "Hint", "DataView" }, words[1]) < 0)

@@ -28,8 +28,7 @@ public class Scene
 
 	GameObject Make(string name)
 	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
+		GameObject go = Prefab(name);
 		Objects[name] = go;
 		return go;
 	}
