@@ -1475,7 +1475,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
             if (block != null)
             {
                 Data.UnMark(block.Slot.column, block.Slot.row);
-                ArrangeBlockList.Add(block);
+                ArrangeBlockList.Add(_table.GetBlock(block.Slot.column, block.Slot.row));
 		        // When the last tile in this pass lands, SpawnBlock refills the spawn row 8 above
 		        // the board. Any cell still at 0 starts another fall pass, and OnFinished fires
 		        // only after the whole column holds data.

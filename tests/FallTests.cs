@@ -32,4 +32,18 @@ public class FallTests
             Assert.Equal(60, play.Get<ScoreSystem>("GameInfo").nScore);
         }
     }
+
+    [Fact]
+    public void TileFromAnEarlierFallPassIsCheckedForLines()
+    {
+        using (Play play = new Play())
+        {
+            // The 4 from (1, 4) lands on (1, 1), beside the 4s at (2, 1) and (3, 1).
+            play.SetBoard(1, 1, 1, 1, 2, 1, 2, 3, 1, 2, 1, 4, 3, 1, 4);
+            play.Scene.Swipe(2, 3, -1, 0);
+            EngineHost.Wait(6);
+            int[,] board = play.Board();
+            Assert.False(board[1, 1] == 4 && board[2, 1] == 4 && board[3, 1] == 4);
+        }
+    }
 }
