@@ -530,10 +530,11 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
         UnlockSlotLine(column, row);
 
         var arrangeProcess = new ArrangeProcess(this, column, row);
-        if (arrangeProcess != null)
+        if (arrangeProcess.bIsArrangeBlock)
         {
             // mArrangeCount counts falls that are still running. It goes back down in
-            // ArrangeProcessFinished. The columns started by ArrangeAll are not counted.
+            // ArrangeProcessFinished. A process that moves no tile never finishes, so it is not
+            // counted, and neither are the columns started by ArrangeAll.
             mArrangeCount ++;
             arrangeProcess.OnFinished += ArrangeProcessFinished;
         }
@@ -1378,7 +1379,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
 
         int nArrangeBlockCount;
 
-        bool bIsArrangeBlock;
+        public bool bIsArrangeBlock;
 
         List<Block> ArrangeBlockList = new List<Block>(0);
 
@@ -1418,7 +1419,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
             nArrangeBlockCount = 0;
 
             // If any cell above the gap is still marked, the column is still moving, so this fall
-            // is skipped. That fall's OnFinished then never fires and mArrangeCount stays raised.
+            // is skipped. Its OnFinished never fires, so bIsArrangeBlock stays false.
             for (int r = nRow + 1; r <= _table.rowSize; r++)
             {
                 if (Data.IsMark(nColumn, r))
@@ -1453,6 +1454,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
                         if (r != nMarkRow)
                         {
                             nArrangeBlockCount++;
+                            bIsArrangeBlock = true;
                             Data.Mark(nColumn, nMarkRow);
                             // The target slot is read from the block's current column, which must
                             // equal nColumn, because tiles only fall straight down.

@@ -46,4 +46,20 @@ public class FallTests
             Assert.False(board[1, 1] == 4 && board[2, 1] == 4 && board[3, 1] == 4);
         }
     }
+
+    [Fact]
+    public void BoardWithNoMoveIsStillRefilledAfterAVerticalLine()
+    {
+        using (Play play = new Play())
+        {
+            play.SetBoard(1, 1, 1, 1, 2, 1, 2, 3, 1);
+            play.Scene.Swipe(2, 3, -1, 0);
+            EngineHost.Wait(6);
+            play.SetBoard();
+            play.Scene.Swipe(1, 1, 1, 0);
+            EngineHost.Wait(6);
+            Assert.Contains("DestoryBlockInTable", play.Output);
+            play.AssertFull();
+        }
+    }
 }
