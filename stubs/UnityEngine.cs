@@ -132,7 +132,9 @@ namespace UnityEngine
                 if (method == null)
                     continue;
                 bReceived = true;
-                method.Invoke(c, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : new[] { value }, null);
+                object result = method.Invoke(c, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : new[] { value }, null);
+                if (result is IEnumerator)
+                    ((MonoBehaviour)c).StartCoroutine((IEnumerator)result);
             }
             if (!bReceived && options == SendMessageOptions.RequireReceiver)
                 Debug.Log("SendMessage " + methodName + " has no receiver!");

@@ -1,3 +1,4 @@
+using System.Reflection;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using Xunit;
@@ -175,6 +176,23 @@ public class BoardTests
                     Assert.Equal(0, play.Table.Data.GetData(c, r));
             EngineHost.Wait(5);
             play.AssertFull();
+        }
+    }
+
+    [Fact]
+    public void TwinkleSentToTheTableMarksEveryBlockOfThatShape()
+    {
+        using (Play play = new Play())
+        {
+            play.SetBoard();
+            play.Table.gameObject.SendMessage("PlayTwinkleBlock", 3);
+            FieldInfo twinkle = typeof(Block).GetField("TwinkleEffectGo", BindingFlags.Instance | BindingFlags.NonPublic);
+            for (int r = 1; r <= 8; r++)
+                for (int c = 1; c <= 7; c++)
+                {
+                    GameObject effect = (GameObject)twinkle.GetValue(play.Table.GetBlock(c, r));
+                    Assert.Equal(play.Table.Data.GetData(c, r) == 3, effect != null && effect.activeSelf);
+                }
         }
     }
 
