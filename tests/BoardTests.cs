@@ -45,7 +45,6 @@ public class BoardTests
             Assert.Contains("audio Block Pang", play.Output);
             for (int c = 1; c <= 3; c++)
                 Assert.Equal(0, play.Table.Data.GetData(c, 1));
-            EngineHost.Wait(5);
             play.AssertFull();
         }
     }
@@ -152,7 +151,6 @@ public class BoardTests
             EngineHost.Wait(1.2f);
             Assert.Contains("DestoryBlockInTable", play.Output);
             Assert.Equal(0, play.Table.Data.GetData(4, 4));
-            EngineHost.Wait(5);
             play.AssertFull();
         }
     }
@@ -174,7 +172,6 @@ public class BoardTests
             for (int r = 1; r <= 7; r++)
                 for (int c = 1; c <= 7; c++)
                     Assert.Equal(0, play.Table.Data.GetData(c, r));
-            EngineHost.Wait(5);
             play.AssertFull();
         }
     }

@@ -48,12 +48,25 @@ public class Play : IDisposable
         return board;
     }
 
+    /// <summary>
+    /// Steps frames, for at most 20 seconds, until every cell holds a shape: each cascade, and
+    /// each refill of a board with no move, starts another fall.
+    /// </summary>
     public void AssertFull()
+    {
+        for (int frame = 0; frame < 600 && !IsFull(); frame++)
+            EngineHost.Step();
+        Xunit.Assert.True(IsFull());
+    }
+
+    bool IsFull()
     {
         int[,] board = Board();
         for (int r = 1; r <= 8; r++)
             for (int c = 1; c <= 7; c++)
-                Xunit.Assert.InRange(board[c, r], 1, 6);
+                if (board[c, r] < 1 || board[c, r] > 6)
+                    return false;
+        return true;
     }
 
     public void Dispose() { Console.SetOut(mConsole); }
