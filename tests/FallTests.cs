@@ -10,6 +10,7 @@ public class FallTests
         {
             play.SetBoard(1, 1, 1, 1, 2, 1, 2, 3, 1);
             play.Scene.Swipe(2, 3, -1, 0);
+            EngineHost.Wait(1);
             play.AssertFull();
             Assert.True(play.Get<ScoreSystem>("GameInfo").nScore >= 30);
             for (int r = 1; r <= 8; r++)
