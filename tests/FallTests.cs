@@ -3,12 +3,15 @@ using Xunit;
 
 public class FallTests
 {
+    // Swiping (2, 3) left lines up three 1s in column 1, rows 1-3.
+    static readonly int[] VerticalLine = { 1, 1, 1, 1, 2, 1, 2, 3, 1 };
+
     [Fact]
     public void VerticalLineRefillsItsColumn()
     {
         using (Play play = new Play())
         {
-            play.SetBoard(1, 1, 1, 1, 2, 1, 2, 3, 1);
+            play.SetBoard(VerticalLine);
             play.Scene.Swipe(2, 3, -1, 0);
             EngineHost.Wait(1);
             play.AssertFull();
@@ -50,7 +53,7 @@ public class FallTests
     {
         using (Play play = new Play())
         {
-            play.SetBoard(1, 1, 1, 1, 2, 1, 2, 3, 1);
+            play.SetBoard(VerticalLine);
             play.Scene.Swipe(2, 3, -1, 0);
             EngineHost.Wait(6);
             play.SetBoard();
