@@ -40,7 +40,8 @@ public class HintSystem : MonoBehaviour {
 		collectPoint	= 0;
 		bCollect		= false;
 		
-		UpdateFsmValue();
+		if(mPlayMakerFSM!=null)
+			UpdateFsmValue();
 	}
 	
 	public void AddPoint(int point)

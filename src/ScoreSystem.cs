@@ -77,7 +77,7 @@ public class ScoreSystem : MonoBehaviour {
 	
 		// Each block is worth ScoreOfEachBlock times combo plus one; 10 per block, 4 blocks at
 		// combo 2 gives 10 * 4 * 3 = 120.
-		currentScore = Mathf.RoundToInt (ScoreOfEachBlock * CountOfBlock * (comboSystem.GetCombo()+1));
+		currentScore = Mathf.RoundToInt (ScoreOfEachBlock * CountOfBlock * ((comboSystem!=null ? comboSystem.GetCombo() : 0)+1));
 		
 		nLastAcquireScore = currentScore;
 		
@@ -89,7 +89,7 @@ public class ScoreSystem : MonoBehaviour {
 	
 	private float GetScoreOfCombo()
 	{
-		if(comboSystem != null)
+		if(comboSystem != null && ScoreOfCombo.Length > 0)
 		{
 			// Combos past the end of the table use its last entry.
 			int combo = Mathf.Clamp( comboSystem.GetCombo(), 0, ScoreOfCombo.Length-1);

@@ -36,6 +36,7 @@ public class TimeSystem : MonoBehaviour {
 		fStartTime = Time.time;
 		fTime = 0.0f;
 		fAddTime = 0;
+		enabled = true;
 		
 		NotifyTimeTick();
 	}

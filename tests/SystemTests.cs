@@ -92,6 +92,9 @@ public class SystemTests
                 hint.AddPoint(1);
                 Assert.True(hint.bCollect);
             }
+
+            // A hint system without an FSM still resets.
+            new GameObject("Hint").AddComponent<HintSystem>().ResetSystem();
         }
     }
 
@@ -112,6 +115,9 @@ public class SystemTests
             Assert.False(time.enabled);
             Assert.Equal(0f, time.mLeftTime);
             Assert.Single(Regex.Matches(play.Output, "TimeSystem / TimeOver"));
+            time.ResetSystem();
+            EngineHost.Wait(1);
+            Assert.InRange(time.mLeftTime, 58.9f, 59f);
         }
     }
 
@@ -152,6 +158,13 @@ public class SystemTests
             score.ConvertBlockIntoScore(blocks);
             Assert.Contains("label Score: 60", play.Output);
             Assert.True(gameInfo.ClearObjective);
+
+            // Without a combo table, or without a combo system, each block scores as at combo 0.
+            score.ScoreOfCombo = new int[0];
+            score.ConvertBlockIntoScore(blocks);
+            score.comboSystem = null;
+            score.ConvertBlockIntoScore(blocks);
+            Assert.Equal(120, gameInfo.Score);
         }
     }
 
