@@ -534,7 +534,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
         {
             // mArrangeCount counts falls that are still running. It goes back down in
             // ArrangeProcessFinished. A process that moves no tile never finishes, so it is not
-            // counted, and neither are the columns started by ArrangeAll.
+            // counted.
             mArrangeCount ++;
             arrangeProcess.OnFinished += ArrangeProcessFinished;
         }
@@ -889,8 +889,9 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
         for (int c = 1; c <= columnSize; c++) 
         {
             var arrangeProcess = new ArrangeProcess(this, c, 1);
-            if (arrangeProcess != null)
+            if (arrangeProcess.bIsArrangeBlock)
             {
+                mArrangeCount ++;
                 arrangeProcess.OnFinished += ArrangeProcessFinished;
 
             }

@@ -173,6 +173,9 @@ public class BoardTests
                 for (int c = 1; c <= 7; c++)
                     Assert.Equal(0, play.Table.Data.GetData(c, r));
             play.AssertFull();
+            // Once the refill and its cascades are over, no fall is left counted.
+            EngineHost.Wait(10);
+            Assert.Equal(0, typeof(BlockTable).GetField("mArrangeCount", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(play.Table));
         }
     }
 
