@@ -221,14 +221,13 @@ public class Block : MonoBehaviour {
         if (gameObject.activeSelf)
         {
             StopCoroutine("Coroutine_Explode");
-            StartCoroutine(Coroutine_Explode());
+            StartCoroutine("Coroutine_Explode");
         }
     }
 
     /// <summary>
     /// The block's data is cleared only after the 0.3 second delay, so the explosion plays before
-    /// the slot empties; Explode stops this coroutine by name, which does not stop one started from
-    /// an IEnumerator.
+    /// the slot empties; Explode starts it by name, so a second Explode stops the first run.
     /// </summary>
     IEnumerator Coroutine_Explode()
     {

@@ -311,11 +311,10 @@ public class BlockTable : MonoBehaviour
             }
 
             // Once the combo reaches mHiddenCount, the first swapped block and its up-to-eight
-            // neighbours are added to the blast. This can add blocks that are already in the list,
-            // and the list can then hold duplicates.
+            // neighbours are added to the blast, save those already in it.
             if (hidenSystem.GetCombo() >= mHiddenCount)
             {
-                explodeBlock.AddRange(GetNeighbor(blockList[0]));
+                explodeBlock.AddRange(GetNeighbor(blockList[0]).FindAll(b => !explodeBlock.Contains(b)));
             }
 
 

@@ -21,7 +21,7 @@ public class UIBarGage : MonoBehaviour {
 	public GameObject mBar;
 	public GameObject mBarIcon;
 	
-	private Vector2 mScale;
+	private Vector3 mScale;
 	
 	private bool bUpdated=false;
 	// Use this for initialization
@@ -60,7 +60,7 @@ public class UIBarGage : MonoBehaviour {
 			// Kept above zero so the bar's scale never collapses to exactly 0.
 			xScalar = Mathf.Clamp(xScalar, 0.00001f, mScale.x);
 			
-			mBar.transform.localScale = new Vector2(xScalar, mScale.y);
+			mBar.transform.localScale = new Vector3(xScalar, mScale.y, mScale.z);
 			
 			if(mBarIcon!=null)
 			{

@@ -266,8 +266,20 @@ namespace UnityEngine
             return coroutine;
         }
 
-        // Only coroutines started by name stop here, and nothing here starts one by name.
-        public void StopCoroutine(string methodName) { }
+        public Coroutine StartCoroutine(string methodName)
+        {
+            Coroutine coroutine = StartCoroutine((IEnumerator)EngineHost.FindMethod(GetType(), methodName).Invoke(this, null));
+            coroutine.methodName = methodName;
+            return coroutine;
+        }
+
+        // Only coroutines started by name stop here.
+        public void StopCoroutine(string methodName)
+        {
+            foreach (Coroutine c in EngineHost.coroutines)
+                if (c.owner == this && c.methodName == methodName)
+                    c.bDone = true;
+        }
 
         internal void Sleep()
         {
@@ -282,6 +294,7 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
+        internal string methodName;
         readonly IEnumerator routine;
         internal bool bDone;
         int nResumeFrame;
