@@ -1206,8 +1206,8 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
 
         BlockTable _table;
         public List<Block> ExplodeList = new List<Block>(0);
-        List<Block> ColumnList = new List<Block>(0);
         List<Block> RowList = new List<Block>(0);
+        List<Block> ColumnList = new List<Block>(0);
 
         public ExplodeCheckProcess(BlockTable table)
         {
@@ -1235,9 +1235,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
                     break;
                 }
 
-                // Tiles in the same column go into RowList and tiles in the same row go into
-                // ColumnList. The names are swapped, but the code uses them consistently.
-                AddRow(_table.GetBlock(column, row - r));
+                AddColumn(_table.GetBlock(column, row - r));
 
                 count++;
             }
@@ -1254,7 +1252,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
                     break;
                 }
 
-                AddRow(_table.GetBlock(column, row + r));
+                AddColumn(_table.GetBlock(column, row + r));
 
                 count++;
             }
@@ -1263,7 +1261,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
             // judged on its own in IsExplode.
             if (count >= 3)
             {
-                AddRow(_table.GetBlock(column, row));
+                AddColumn(_table.GetBlock(column, row));
             }
 
 
@@ -1281,7 +1279,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
                     break;
                 }
 
-                AddColumn(_table.GetBlock(column - r, row));
+                AddRow(_table.GetBlock(column - r, row));
 
                 count++;
             }
@@ -1298,28 +1296,18 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
                     break;
                 }
 
-                AddColumn(_table.GetBlock(column + r, row));
+                AddRow(_table.GetBlock(column + r, row));
 
                 count++;
             }
 
             if (count >= 3)
             {
-                AddColumn(_table.GetBlock(column, row));
+                AddRow(_table.GetBlock(column, row));
             }
         }
 
 
-        private void AddColumn(Block block)
-        {
-            if(block != null)
-            {
-                if(!ColumnList.Contains(block))
-                {
-                    ColumnList.Add(block);
-                }
-            }
-        }
         private void AddRow(Block block)
         {
             if(block != null)
@@ -1327,6 +1315,16 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
                 if(!RowList.Contains(block))
                 {
                     RowList.Add(block);
+                }
+            }
+        }
+        private void AddColumn(Block block)
+        {
+            if(block != null)
+            {
+                if(!ColumnList.Contains(block))
+                {
+                    ColumnList.Add(block);
                 }
             }
         }
@@ -1338,17 +1336,17 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
         /// </summary>
         public bool IsExplode()
         {
-            if (ColumnList.Count >= 3)
-            {
-                ExplodeList.AddRange(ColumnList);               
-            }
-            ColumnList.Clear();
-
             if (RowList.Count >= 3)
             {
-                ExplodeList.AddRange(RowList);
+                ExplodeList.AddRange(RowList);               
             }
             RowList.Clear();
+
+            if (ColumnList.Count >= 3)
+            {
+                ExplodeList.AddRange(ColumnList);
+            }
+            ColumnList.Clear();
 
             if (ExplodeList.Count >= 3)
             {
