@@ -594,9 +594,7 @@ LastCheckBlockInTable(mBlockArrangeDelayTime);
             {
                 Data.UnMark(column, r);
 
-                var id = RandomShape(column, r);
-
-                SetData(column, r, (int)id);
+                SetData(column, r, RandomShape(column, r));
             }
 
 

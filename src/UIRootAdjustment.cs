@@ -22,7 +22,7 @@ public class UIRootAdjustment : MonoBehaviour {
 		else
 		{
 			// A 720 by 1280 portrait screen gives 720 * 1280 / 720 = 1280.
-			mRoot.manualHeight = Mathf.RoundToInt (targetHeight * ((float)Screen.height/(float)Screen.width)) ;
+			mRoot.manualHeight = Mathf.RoundToInt (targetHeight * ((float)Screen.height/Screen.width)) ;
 		}
 	}
 }

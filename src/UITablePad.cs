@@ -21,9 +21,7 @@ public class UITablePad : MonoBehaviour {
 		{
 			Ray ray = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
 			
-			float Z = 0.0f;
-			
-			Vector3 Pos = ray.GetPoint(Z);
+			Vector3 Pos = ray.GetPoint(0.0f);
 			
 			// Depth is dropped so the drag offset only carries x and y.
 			Pos.z = 0;
@@ -40,9 +38,7 @@ public class UITablePad : MonoBehaviour {
 	{
 		Ray ray = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
 		
-		float Z = 0.0f;
-		
-		Vector3 Pos = ray.GetPoint(Z);
+		Vector3 Pos = ray.GetPoint(0.0f);
 		
 		// Offset from the press point, not the per-frame delta NGUI passes in.
 		Vector3 vAxis = Pos - userInitTouchPos;
