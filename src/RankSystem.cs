@@ -61,11 +61,11 @@ public class RankSystem : MonoBehaviour {
 	
 	public int RegistryRankScore(int score)
 	{
-		HighComparer p = new HighComparer();
-		data.RankScoreList.Sort(p);
+		HighComparer comparer = new HighComparer();
+		data.RankScoreList.Sort(comparer);
 	
 		// The complement of a negative result is the insert position that keeps the list in order.
-		int index = data.RankScoreList.BinarySearch(score, p);
+		int index = data.RankScoreList.BinarySearch(score, comparer);
 		
 		Debug.Log(string.Format("HighScoreList.BinarySearch: {0} ~{1}",index, ~index));
 		if(index < 0)
@@ -88,8 +88,8 @@ public class RankSystem : MonoBehaviour {
 	
 	public void SortHighScoreList()
 	{
-		HighComparer p = new HighComparer();
-		data.RankScoreList.Sort(p);
+		HighComparer comparer = new HighComparer();
+		data.RankScoreList.Sort(comparer);
 	}
 	
 	

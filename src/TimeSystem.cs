@@ -114,18 +114,18 @@ public class TimeSystem : MonoBehaviour {
 			leftTime.Value = LeftTime;
 		}
 
-		FsmFloat fScalerTime	= playMakerFsm.FsmVariables.GetFsmFloat("Data (Float) / HeadTimeScalar");
-		if(fScalerTime!=null)
+		FsmFloat headTimeScalar	= playMakerFsm.FsmVariables.GetFsmFloat("Data (Float) / HeadTimeScalar");
+		if(headTimeScalar!=null)
 		{
 			// Fraction of the maximum time left, for example 15 of 60 seconds gives 0.25;
 			// mMaxLifeSpan must not be zero.
-			fScalerTime.Value = LeftTime/mMaxLifeSpan;	
+			headTimeScalar.Value = LeftTime/mMaxLifeSpan;	
 		}
 		
-		FsmFloat lScalerTime	= playMakerFsm.FsmVariables.GetFsmFloat("Data (Float) / LeftTimeScalar");
-		if (lScalerTime!=null)
+		FsmFloat leftTimeScalar	= playMakerFsm.FsmVariables.GetFsmFloat("Data (Float) / LeftTimeScalar");
+		if (leftTimeScalar!=null)
 		{
-			lScalerTime.Value	= LeftTime/mMaxLifeSpan;
+			leftTimeScalar.Value	= LeftTime/mMaxLifeSpan;
 		}
 		
 		FsmString strHeadTime = playMakerFsm.FsmVariables.GetFsmString("Data (String) / HeadTime");
